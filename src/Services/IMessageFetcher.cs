@@ -1,0 +1,8 @@
+using MessageCenterUI.Models;
+
+namespace MessageCenterUI.Services;
+
+public interface IMessageFetcher
+{
+    Task<List<StoredMessage>> Fetch();
+}

@@ -1,0 +1,11 @@
+using MessageCenterUI.Models;
+
+namespace MessageCenterUI.Services;
+
+public interface IProductCommunicator
+{
+    void NotifyProductOfNewMessages(List<StoredMessage> messages);
+    void NotifyProductOfUnreadMessages(int count);
+    uint GetProductProcessId();
+    void NotifyProductOfSettingsChange(string category, bool value);
+}

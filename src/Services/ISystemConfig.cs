@@ -1,0 +1,6 @@
+namespace MessageCenterUI.Services;
+
+internal interface ISystemConfig
+{
+    string GetEnvvar(string envvarName);
+}

@@ -1,0 +1,16 @@
+namespace MessageCenterUI.Services;
+
+public enum TelemetryDataPointName
+{
+    Session,
+    Navigation,
+    Crash,
+    Engagement,
+}
+
+public interface ITelemetry
+{
+    void Submit(TelemetryDataPointName dataPointName);
+    void Submit(TelemetryDataPointName dataPointName, string attributeName, string attributeValue);
+    void Submit(TelemetryDataPointName dataPointName, IEnumerable<(string attributeName, string attributeValue)> attributeNameValuePairs);
+}

@@ -1,0 +1,10 @@
+namespace MessageCenterUI.Services
+{
+    class SystemConfig : ISystemConfig
+    {
+        public string GetEnvvar(string envvarName)
+        {
+            return Environment.GetEnvironmentVariable(envvarName);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace MessageCenterUI.ViewModels.Messages
+{
+    public class DeleteMessageRequestMessage : RequestMessage<bool>
+    {
+        public DeleteMessageRequestMessage()
+        {
+        }
+    }
+}

@@ -1,5 +1,6 @@
 using LocalizerDotNetAPI;
 using System.Globalization;
+using System.IO;
 using System.Windows;
 using System.Windows.Markup;
 

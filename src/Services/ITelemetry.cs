@@ -12,5 +12,5 @@ public interface ITelemetry
 {
     void Submit(TelemetryDataPointName dataPointName);
     void Submit(TelemetryDataPointName dataPointName, string attributeName, string attributeValue);
-    void Submit(TelemetryDataPointName dataPointName, IEnumerable<(string attributeName, string attributeValue)> attributeNameValuePairs);
+    void Submit(TelemetryDataPointName dataPointName, IEnumerable<(string Name, string Value)> attributeNameValuePairs);
 }

@@ -12,7 +12,7 @@ namespace MessageCenterUI.Services
             _services = services;
         }
 
-        public (TWindow? Window, bool Result) ShowDialog<TWindow>(Window owner) where TWindow : Window
+        public (TWindow Window, bool DialogResult) ShowDialog<TWindow>(Window owner) where TWindow : Window
         {
             TWindow? window = _services.GetService<TWindow>();
             if (window == null)

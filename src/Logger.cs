@@ -1,0 +1,6 @@
+namespace MessageCenter;
+
+public enum Logger
+{
+    General,
+}

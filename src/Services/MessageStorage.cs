@@ -239,6 +239,7 @@ namespace MessageCenterUI.Services
             if (messagesRevoked)
             {
                 WriteMessageData(messageData);
+                PostUnreadMessageCount();
             }
 
             return messagesRevoked;

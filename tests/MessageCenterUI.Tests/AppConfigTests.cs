@@ -31,25 +31,3 @@ public class AppConfigTests
         Assert.True(withoutEnvironment.DebugMode);
     }
 }
-
-/// <summary>
-/// Sets environment variables, and restores their earlier values when disposed.
-/// </summary>
-internal sealed class EnvironmentVariables : IDisposable
-{
-    private readonly List<(string Name, string? Value)> _previous = [];
-
-    public EnvironmentVariables(params (string Name, string? Value)[] variables)
-    {
-        foreach (var (name, value) in variables)
-        {
-            _previous.Add((name, Environment.GetEnvironmentVariable(name)));
-            Environment.SetEnvironmentVariable(name, value);
-        }
-    }
-
-    public void Dispose()
-    {
-        _previous.ForEach(v => Environment.SetEnvironmentVariable(v.Name, v.Value));
-    }
-}

@@ -6,6 +6,7 @@ using MessageCenterUI.ViewModels;
 using MessageCenterUI.Views;
 using Microsoft.Extensions.DependencyInjection;
 using System.Windows;
+using System.Windows.Media.Imaging;
 
 namespace MessageCenterUI;
 
@@ -62,7 +63,9 @@ public partial class App : Application
             return;
         }
 
-        _services.GetRequiredService<MainWindow>().Show();
+        var mainWindow = _services.GetRequiredService<MainWindow>();
+        mainWindow.Icon = new BitmapImage(new Uri(ImageProvider.GetApplicationIcon(userIdentityProvider.GetProduct())));
+        mainWindow.Show();
         await Task.Run(FetchMessages);
     }
 

@@ -28,6 +28,7 @@ internal sealed class TestProgram : IDisposable
 
     public string Folder { get; } = Directory.CreateTempSubdirectory().FullName;
     public RecordingProductCommunicator ProductCommunicator { get; } = new();
+    public IMessenger Messenger { get; } = new WeakReferenceMessenger();
     public List<(string Url, string Body)> Requests { get; } = [];
 
     /// <summary>
@@ -43,7 +44,7 @@ internal sealed class TestProgram : IDisposable
         var telemetry = new NullTelemetry();
         var userIdentityProvider = new UserIdentityProvider(appConfig);
         var settingsStorage = new SettingsStorage(appConfig, telemetry, ProductCommunicator);
-        var messageStorage = new MessageStorage(appConfig, telemetry, WeakReferenceMessenger.Default, ProductCommunicator, settingsStorage);
+        var messageStorage = new MessageStorage(appConfig, telemetry, Messenger, ProductCommunicator, settingsStorage);
         var messageFetcher = new MessageFetcher(appConfig, telemetry, messageStorage, userIdentityProvider);
         return new Started(appConfig, telemetry, settingsStorage, messageStorage, messageFetcher);
     }

@@ -64,7 +64,7 @@ namespace MessageCenterUI.Services
                     messageData.ReceivedIds.Add(message.Id);
 
                     // Ignore any messages with a category that has been ignored.
-                    if (!ignoredCategories.Any(category => category.Category.Equals(message.Category, StringComparison.InvariantCultureIgnoreCase)))
+                    if (!ignoredCategories.Any(category => category.Category.Equals(CategoryHelper.GetLocalizedCategory(message.Category), StringComparison.InvariantCultureIgnoreCase)))
                     {
                         _newMessages.Add(new StoredMessage(message));
                     }

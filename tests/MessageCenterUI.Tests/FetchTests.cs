@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using MessageCenterUI.Localization;
 using MessageCenterUI.Models;
 using static MessageCenterUI.Tests.TestProgram;
 
@@ -57,6 +58,27 @@ public class FetchTests : IDisposable
         Assert.Equal([3], app.MessageStorage.GetAll().Select(m => m.Id));
         Assert.Equal(1, heard);
         Assert.Equal(1, _program.ProductCommunicator.UnreadCounts.Last());
+    }
+
+    [Fact]
+    public async Task IgnoredCategoryIsSkippedWhenTheCatalogTranslatesItsName()
+    {
+        try
+        {
+            // The German test catalog translates the category "Training" as "Schulung". Without a settings file the
+            // settings take the localized names directly, so no other test's catalog is kept in SettingsHelper.
+            new PoLocalizer().InitializeAssembly("deu", "SampleProduct");
+            var app = _program.Start(settingsPath: Path.Combine(_program.Folder, "NoSettings.json"));
+            app.SettingsStorage.Get().IgnoredCategories.Single(c => c.Category == "Schulung").Ignored = true;
+
+            var messages = await _program.Fetch(app, HttpStatusCode.OK, [], Message(1, "Training"), Message(2, "Updates"));
+
+            Assert.Equal([2], messages.Select(m => m.Id));
+        }
+        finally
+        {
+            new PoLocalizer().InitializeAssembly("enu", "NoSuchProduct");
+        }
     }
 
     [Fact]

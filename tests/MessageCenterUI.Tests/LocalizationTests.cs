@@ -5,7 +5,8 @@ namespace MessageCenterUI.Tests;
 [Collection(GlobalStateCollection.Name)]
 public class LocalizationTests
 {
-    // SampleProduct/de/LC_MESSAGES/SampleProduct.mo translates only "Search" in the context "MessageCenter.Search", as "Suchen".
+    // SampleProduct/de/LC_MESSAGES/SampleProduct.mo translates "Search" in the context "MessageCenter.Search", as "Suchen",
+    // and "Training" in the context "MessageCenter.Category", as "Schulung".
     [Fact]
     public void StringsComeFromTheProductCatalogForTheLocale()
     {
@@ -14,7 +15,7 @@ public class LocalizationTests
             new PoLocalizer().InitializeAssembly("deu", "SampleProduct");
 
             Assert.Equal("Suchen", LocalizedStrings.SearchPlaceholder);
-            Assert.Equal("Training", LocalizedStrings.Category_Training);
+            Assert.Equal("Podcasts", LocalizedStrings.Category_Podcast);
         }
         finally
         {

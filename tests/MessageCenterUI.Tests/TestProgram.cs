@@ -32,13 +32,13 @@ internal sealed class TestProgram : IDisposable
     public List<(string Url, string Body)> Requests { get; } = [];
 
     /// <summary>
-    /// Starts the classes anew; the parent product has written the identity file (the sample's, or the one given) before.
+    /// Starts the classes anew; the parent product has written the identity file (the sample's, or the one given) before,
+    /// and the settings file (the sample's, or none where the path given is missing).
     /// </summary>
-    public Started Start(string? userIdentityJson = null)
+    public Started Start(string? userIdentityJson = null, string settingsPath = "ParentProduct/MessageCenterSettings.json")
     {
         var userIdentityPath = Path.Combine(Folder, "UserIdentity.json");
         File.WriteAllText(userIdentityPath, userIdentityJson ?? File.ReadAllText(Path.Combine("ParentProduct", "UserIdentity.json")));
-        var settingsPath = Path.Combine("ParentProduct", "MessageCenterSettings.json");
 
         var appConfig = new AppConfig(new CommandLine([$"/usersettings={Folder}", $"/useridentity={userIdentityPath}", $"/settings={settingsPath}", "/debug=1"]), new SystemConfig());
         var telemetry = new NullTelemetry();

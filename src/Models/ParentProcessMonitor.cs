@@ -34,7 +34,7 @@ internal class ParentProcessMonitor : IParentProcessMonitor
 
             using var parentProcessHandle = new ManualResetEvent(false)
             {
-                SafeWaitHandle = new SafeWaitHandle(parentWaitHandle, false)
+                SafeWaitHandle = new SafeWaitHandle(parentWaitHandle, true)
             };
 
             WaitHandle[] waitHandles = [_exitClientEvent, parentProcessHandle];

@@ -37,7 +37,7 @@ namespace MessageCenterUI.Services
         public static string GetCategoryIcon(string category)
         {
             string icon = string.Empty;
-            switch (category.Replace(" ", "").ToUpperInvariant())
+            switch (category.Replace(" ", "").Replace("'", "").ToUpperInvariant())
             {
                 case "WHATSNEW":
                     icon = WhatsNewCategory;

@@ -38,7 +38,7 @@ namespace MessageCenterUI.Services
 
             if (isIncrementalFetch)
             {
-                serverAddress += $"?last_check_time={lastFetchTimeStr}";
+                serverAddress += $"?last_check_time={Uri.EscapeDataString(lastFetchTimeStr!)}";
             }
 
             try

@@ -13,6 +13,7 @@ namespace MessageCenterUI.Services
         private const string MessageDataFilename = "Messages.json";
 
         private List<StoredMessage>? _newMessages = null;
+        private bool _messageDataUnreadable = false;
         private readonly IAppConfig _appConfig;
         private readonly IProductCommunicator _productCommunicator;
         private readonly ISettingsStorage _settingsStorage;
@@ -169,6 +170,7 @@ namespace MessageCenterUI.Services
         private MessageData GetMessageData()
         {
             var messageData = new MessageData();
+            _messageDataUnreadable = false;
 
             if (!File.Exists(_messageDataFile))
             {
@@ -182,6 +184,7 @@ namespace MessageCenterUI.Services
             }
             catch (Exception ex)
             {
+                _messageDataUnreadable = true;
                 Logging.FSLogError(
                     Logger.General,
                     "Error getting the message data from disk: {0}",
@@ -193,6 +196,12 @@ namespace MessageCenterUI.Services
 
         private void WriteMessageData(MessageData messageData)
         {
+            // Keep a message file that could not be read, rather than overwrite it with the empty data read in its place.
+            if (_messageDataUnreadable)
+            {
+                return;
+            }
+
             try
             {
                 var json = JsonSerializer.Serialize(messageData, _writeJsonSerializerOptions);

@@ -78,6 +78,7 @@ namespace MessageCenterUI.Services
                     Logger.General,
                     "Error deserializing temp settings file for Message Center: {0}",
                     ex);
+                _settings = new Settings();
             }
         }
     }

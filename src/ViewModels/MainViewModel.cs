@@ -47,11 +47,6 @@ namespace MessageCenterUI.ViewModels
             RefreshMessagesCommand = new RelayCommand(RefreshMessages);
 
             Initialize();
-
-            _messageStorage.NewOrRevokeMessagesReceived += (s, e) =>
-            {
-                RaiseRefreshNeeded();
-            };
         }
 
         public event EventHandler? RefreshNeeded;
@@ -110,7 +105,9 @@ namespace MessageCenterUI.ViewModels
         #region Public Methods
         public void UpdateMessages()
         {
-            _allMessages = [.._messageStorage.GetAll().Select(m => new ObservableMessage(m))];
+            // Leave out the deleted messages that are not stored yet, which an undo brings back.
+            var deletedIds = _recentlyDeletedMessages.SelectMany(messages => messages).Select(m => m.ID).ToList();
+            _allMessages = [.._messageStorage.GetAll().Where(m => !deletedIds.Contains(m.Id)).Select(m => new ObservableMessage(m))];
             ApplyFilters();
         }
 
@@ -119,7 +116,7 @@ namespace MessageCenterUI.ViewModels
         {
             Logging.FSLog(Logger.General, "Initializing main window");
 
-            // Reload the messages whenever new or revoked messages arrive.
+            // Have the view reload the messages whenever new or revoked messages arrive.
             _messageStorage.NewOrRevokeMessagesReceived += (s, e) => OnNewMessagesReceived(s, e);
 
             UpdateMessages();
@@ -129,7 +126,7 @@ namespace MessageCenterUI.ViewModels
         // Event handler method that gets called when NewOrRevokeMessagesReceived fires
         private void OnNewMessagesReceived(object? sender, EventArgs e)
         {
-            UpdateMessages();
+            RaiseRefreshNeeded();
         }
 
         #region commands
@@ -181,7 +178,7 @@ namespace MessageCenterUI.ViewModels
         private void ClearSearch()
         {
             SearchText = string.Empty;
-            IsMessageListEmpty = false;
+            UpdateIsMessageListEmpty();
         }
 
         public void ApplyFilters()

@@ -100,12 +100,10 @@ public partial class MainWindow : Window
 
     private void Receive(DeleteMessageRequestMessage msg)
     {
-        if (MessagesListBox.SelectedItem is ObservableMessage observableMessage)
-        {
-            ViewModel.DeleteMessage(observableMessage);
-            msg.Reply(true);  // Confirm that this message was handled. This is the only window querying for this message.
-            EnsureSelectedMessageIsFocused();
-        }
+        // Delete the message that the message window shows: the list's own item for it, which a reload may have replaced.
+        ViewModel.DeleteMessage(ViewModel.FilteredMessages.FirstOrDefault(m => m.ID == msg.Message.ID) ?? msg.Message);
+        msg.Reply(true);  // Confirm that this message was handled. This is the only window querying for this message.
+        EnsureSelectedMessageIsFocused();
     }
 
     private void MessageListItemDeleteButton_PreviewMouseDown(object sender, MouseButtonEventArgs e)

@@ -97,7 +97,7 @@ namespace MessageCenterUI.Views
                 return;
             }
 
-            var requestMessage = Messenger.Send(new Messages.DeleteMessageRequestMessage());
+            var requestMessage = Messenger.Send(new Messages.DeleteMessageRequestMessage(ViewModel.Message));
 
             if (requestMessage.Response)
             {
@@ -176,7 +176,7 @@ namespace MessageCenterUI.Views
         }
 
         /// <summary>
-        /// Open any links in the message content that request a new window in the default application.
+        /// Open the web and mail links in the message content that request a new window in the default application.
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -184,6 +184,12 @@ namespace MessageCenterUI.Views
         {
             try
             {
+                if (!IsWebLink(e.Uri))
+                {
+                    e.Handled = true;
+                    return;
+                }
+
                 // Make sure we have UseShellExecute to true to support mp3 audio.
                 ProcessStartInfo startInfo = new ProcessStartInfo(e.Uri)
                 {
@@ -201,7 +207,7 @@ namespace MessageCenterUI.Views
         }
 
         /// <summary>
-        /// Opens user-initiated links outside of the message view, and mp3 links in the music player.
+        /// Opens user-initiated web and mail links outside of the message view, and mp3 links in the music player.
         /// </summary>
         private void HyperlinkRequestNavigate(object? sender, CoreWebView2NavigationStartingEventArgs e)
         {
@@ -210,12 +216,17 @@ namespace MessageCenterUI.Views
                 return;
             }
 
-            var regex = new Regex(@"^(https?:\/\/).*\.mp3$");
-            var uri = e.Uri.ToLower();
+            var regex = new Regex(@"^(https?:\/\/).*\.mp3$", RegexOptions.IgnoreCase);
+            var uri = e.Uri;
 
             // Cancel default navigation to prevent WebView2 from trying to download the file.
             e.Cancel = true;
             _clickedLinks.Add(uri);
+
+            if (!IsWebLink(uri))
+            {
+                return;
+            }
 
             try
             {
@@ -246,6 +257,15 @@ namespace MessageCenterUI.Views
             {
                 FSLog(Logger.General, $"Error trying to open link: {ex}");
             }
+        }
+
+        /// <summary>
+        /// Whether a link of the message content is a web or mail link, which alone are opened outside of the message view.
+        /// </summary>
+        private static bool IsWebLink(string uri)
+        {
+            return Uri.TryCreate(uri, UriKind.Absolute, out var link) &&
+                (link.Scheme == Uri.UriSchemeHttp || link.Scheme == Uri.UriSchemeHttps || link.Scheme == Uri.UriSchemeMailto);
         }
 
         /// <summary>

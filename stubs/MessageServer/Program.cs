@@ -51,8 +51,7 @@ while (true)
     var identity = JsonNode.Parse(reader.ReadToEnd())!;
     Console.WriteLine($"User identity: product {identity["Product"]}, locale {identity["Locale"]}");
 
-    // The client puts its timestamp into the query unescaped: keep its '+' as it is.
-    var since = HttpUtility.ParseQueryString(request.Url.Query.Replace("+", "%2B"))["last_check_time"];
+    var since = HttpUtility.ParseQueryString(request.Url.Query)["last_check_time"];
     var lastCheckTime = since == null ? (DateTimeOffset?)null : DateTimeOffset.Parse(since, CultureInfo.InvariantCulture);
 
     var data = JsonNode.Parse(File.ReadAllText(dataFile))!;

@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.Net;
 using System.Text.Json;
+using System.Web;
 using MessageCenterUI.Localization;
 using MessageCenterUI.Models;
 using static MessageCenterUI.Tests.TestProgram;
@@ -29,9 +31,12 @@ public class FetchTests : IDisposable
         Assert.Equal(1, heard);
         Assert.Equal(2, _program.ProductCommunicator.UnreadCounts.Last());
 
+        var lastCheckTime = app.MessageStorage.GetLastCheckTime();
         var second = await _program.Fetch(app, HttpStatusCode.OK, [], Message(1), Message(2), Message(3));
 
         Assert.StartsWith("/messages?last_check_time=", _program.Requests[1].Url);
+        var since = HttpUtility.ParseQueryString(_program.Requests[1].Url.Split('?')[1])["last_check_time"]!;
+        Assert.Equal(lastCheckTime, DateTimeOffset.Parse(since, CultureInfo.InvariantCulture));
         Assert.Equal([3], second.Select(m => m.Id));
         Assert.Equal([3, 1, 2], app.MessageStorage.GetAll().Select(m => m.Id));
         Assert.Equal(2, heard);
@@ -93,6 +98,20 @@ public class FetchTests : IDisposable
         Assert.StartsWith("/messages?last_check_time=", _program.Requests[1].Url);
         Assert.Equal("/messages", _program.Requests[2].Url);
         Assert.Equal([2], messages.Select(m => m.Id));
+    }
+
+    [Fact]
+    public async Task UnreadableMessageFileIsNotOverwritten()
+    {
+        var app = _program.Start();
+        await _program.Fetch(app, HttpStatusCode.OK, [], Message(1));
+        var messageDataFile = Path.Combine(_program.Folder, "MessageCenter", "Messages.json");
+        var unreadable = File.ReadAllText(messageDataFile) + ",";
+        File.WriteAllText(messageDataFile, unreadable);
+
+        await _program.Fetch(app, HttpStatusCode.OK, [], Message(1), Message(2));
+
+        Assert.Equal(unreadable, File.ReadAllText(messageDataFile));
     }
 
     [Fact]

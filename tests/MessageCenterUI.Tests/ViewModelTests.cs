@@ -11,7 +11,15 @@ public class ViewModelTests : IDisposable
 
     public void Dispose() => _program.Dispose();
 
-    private MainViewModel MainViewModel(Started app) => new(app.AppConfig, app.Telemetry, _program.Messenger, app.MessageStorage);
+    /// <summary>
+    /// The main view model, whose list is reloaded when it asks for it, as MainWindow does while it is active.
+    /// </summary>
+    private MainViewModel MainViewModel(Started app)
+    {
+        var viewModel = new MainViewModel(app.AppConfig, app.Telemetry, _program.Messenger, app.MessageStorage);
+        viewModel.RefreshNeeded += (_, _) => viewModel.RefreshMessagesCommand.Execute(null);
+        return viewModel;
+    }
 
     [Fact]
     public async Task MessageListShowsStoredMessagesAndTakesInNewOnes()
@@ -19,8 +27,8 @@ public class ViewModelTests : IDisposable
         var app = _program.Start();
         await _program.Fetch(app, HttpStatusCode.OK, [], Message(1));
         var viewModel = MainViewModel(app);
-        var refreshNeeded = false;
-        viewModel.RefreshNeeded += (_, _) => refreshNeeded = true;
+        var refreshes = 0;
+        viewModel.RefreshNeeded += (_, _) => refreshes++;
 
         Assert.Equal([1], viewModel.FilteredMessages.Select(m => m.ID));
         Assert.False(viewModel.IsMessageListEmpty);
@@ -30,7 +38,14 @@ public class ViewModelTests : IDisposable
         Assert.Equal([2, 1], viewModel.FilteredMessages.Select(m => m.ID));
         Assert.Equal("Version 1.1 is out", viewModel.FilteredMessages[0].Subject);
         Assert.False(viewModel.FilteredMessages[0].Read);
-        Assert.True(refreshNeeded);
+        Assert.Equal(1, refreshes);
+
+        // The selected message stays selected when new messages arrive.
+        viewModel.SelectedMessage = viewModel.FilteredMessages[1];
+        await _program.Fetch(app, HttpStatusCode.OK, [], Message(3));
+
+        Assert.Equal([3, 2, 1], viewModel.FilteredMessages.Select(m => m.ID));
+        Assert.Equal(1, viewModel.SelectedMessage?.ID);
     }
 
     [Fact]
@@ -75,6 +90,15 @@ public class ViewModelTests : IDisposable
 
         viewModel.DeleteStoredMessagesCommand.Execute(null);
         Assert.Equal([3, 1], app.MessageStorage.GetAll().Select(m => m.Id));
+
+        // A deleted message that is not stored yet stays out when new messages arrive, and comes back once on undo.
+        viewModel.FilteredMessages[0].IsSelected = true;
+        viewModel.DeleteSelectedMessagesCommand.Execute(null);
+        await _program.Fetch(app, HttpStatusCode.OK, [], Message(4));
+        Assert.Equal([4, 1], viewModel.FilteredMessages.Select(m => m.ID));
+
+        viewModel.RestoreRecentlyDeletedMessageCommand.Execute(null);
+        Assert.Equal([4, 3, 1], viewModel.FilteredMessages.Select(m => m.ID));
     }
 
     [Fact]

@@ -1,11 +1,15 @@
+using MessageCenterUI.Models;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 
 namespace MessageCenterUI.ViewModels.Messages
 {
     public class DeleteMessageRequestMessage : RequestMessage<bool>
     {
-        public DeleteMessageRequestMessage()
+        public DeleteMessageRequestMessage(ObservableMessage message)
         {
+            Message = message;
         }
+
+        public ObservableMessage Message { get; }
     }
 }

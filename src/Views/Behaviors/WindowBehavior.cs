@@ -9,7 +9,7 @@ namespace MessageCenterUI.Views.Behaviors
             = DependencyProperty.RegisterAttached(
                 "FlowDirectionFollowsCulture",
                 typeof(bool),
-                typeof(FocusBehavior),
+                typeof(WindowBehavior),
                 new PropertyMetadata(false, OnFlowDirectionFollowsCultureChanged));
 
         public static bool GetFlowDirectionFollowsCulture(DependencyObject obj)

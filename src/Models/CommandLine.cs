@@ -21,7 +21,7 @@ internal class CommandLine
 
         try
         {
-            var filenameRx = new Regex("[/-]usersettings=(.+)", RegexOptions.IgnoreCase);
+            var usersettingsRx = new Regex("[/-]usersettings=(.+)", RegexOptions.IgnoreCase);
             var useridentityRx = new Regex("[/-]useridentity=(.+)", RegexOptions.IgnoreCase);
             var settingsRx = new Regex("[/-]settings=(.+)", RegexOptions.IgnoreCase);
             var debugRx = new Regex("[/-]debug=(.+)", RegexOptions.IgnoreCase);
@@ -30,7 +30,7 @@ internal class CommandLine
             foreach (string arg in args)
             {
                 Match? m;
-                if ((m = filenameRx.Match(arg)).Success)
+                if ((m = usersettingsRx.Match(arg)).Success)
                 {
                     string value = m.Groups[1].Value;
                     UserSettingsPath = value.Trim('"');

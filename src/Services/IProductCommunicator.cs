@@ -7,5 +7,5 @@ public interface IProductCommunicator
     void NotifyProductOfNewMessages(List<StoredMessage> messages);
     void NotifyProductOfUnreadMessages(int count);
     uint GetProductProcessId();
-    void NotifyProductOfSettingsChange(string category, bool value);
+    void NotifyProductOfSettingsChange(string settingsID, bool value);
 }

@@ -20,13 +20,13 @@ namespace MessageCenterUI.Services
 
         private Settings? _settings;
 
-        public SettingsStorage(IAppConfig appConfig, ITelemetry telemetry, IProductCommunicator jawsCommunicator)
+        public SettingsStorage(IAppConfig appConfig, ITelemetry telemetry, IProductCommunicator productCommunicator)
         {
             ArgumentNullException.ThrowIfNull(appConfig, nameof(appConfig));
             ArgumentNullException.ThrowIfNull(telemetry, nameof(telemetry));
 
             _appConfig = appConfig;
-            _productCommunicator = jawsCommunicator;
+            _productCommunicator = productCommunicator;
 
             Initialize();
         }

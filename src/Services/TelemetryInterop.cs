@@ -56,9 +56,9 @@ namespace MessageCenterUI.Services
                 }
 
                 var attributes = new List<TelemetryAttribute>();
-                foreach (var (Name, Value) in attributeNameValuePairs)
+                foreach (var (name, value) in attributeNameValuePairs)
                 {
-                    if (string.IsNullOrEmpty(Name))
+                    if (string.IsNullOrEmpty(name))
                     {
                         Logging.FSLogWarning(
                             Logger.General,
@@ -67,7 +67,7 @@ namespace MessageCenterUI.Services
                         continue;
                     }
 
-                    attributes.Add(new TelemetryAttribute(Name, Value ?? ""));
+                    attributes.Add(new TelemetryAttribute(name, value ?? ""));
                 }
 
                 TelemetryDataPoint.Submit(dataPointFullName, attributes);

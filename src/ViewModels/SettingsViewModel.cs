@@ -9,7 +9,7 @@ namespace MessageCenterUI.ViewModels
 {
     public class SettingsViewModel : ViewModelBase
     {
-        private bool _disableStartupAnnouncements;
+        private bool _disableMessageNotifications;
         private readonly ISettingsStorage _settingsStorage;
         private readonly Settings _previousSettings;
 
@@ -44,8 +44,8 @@ namespace MessageCenterUI.ViewModels
 
         public bool DisableMessageNotifications
         {
-            get => _disableStartupAnnouncements;
-            set => SetProperty(ref _disableStartupAnnouncements, value);
+            get => _disableMessageNotifications;
+            set => SetProperty(ref _disableMessageNotifications, value);
         }
 
         public ICommand ApplySettingsCommand { get; }

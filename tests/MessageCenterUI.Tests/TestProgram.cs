@@ -112,7 +112,7 @@ internal sealed class RecordingProductCommunicator : IProductCommunicator
 
     public uint GetProductProcessId() => 0;
 
-    public void NotifyProductOfSettingsChange(string category, bool value) => SettingsChanges.Add((category, value));
+    public void NotifyProductOfSettingsChange(string settingsID, bool value) => SettingsChanges.Add((settingsID, value));
 }
 
 /// <summary>

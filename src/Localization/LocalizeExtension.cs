@@ -65,7 +65,7 @@ internal class LocalizeExtension : MarkupExtension
             context = string.Format("{0}:{1}", lvxctx_long, lvxctx_short);
         }
 
-        if (DeferLocalizeIfNeeded(context, Message, targetObject!, targetProperty!))
+        if (DeferLocalizeIfNeeded(context, Message, targetObject, targetProperty))
         {
             return Message;
         }
@@ -111,7 +111,7 @@ internal class LocalizeExtension : MarkupExtension
             msgstr = Localizer.Localize(message);
         }
 
-        targetObject!.SetValue(targetProperty, msgstr);
+        targetObject.SetValue(targetProperty, msgstr);
     }
 }
 

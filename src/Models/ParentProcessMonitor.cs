@@ -78,8 +78,7 @@ internal class ParentProcessMonitor : IParentProcessMonitor
         catch (Exception ex)
         {
             parentWaitHandle = nint.Zero;
-            var message = $"{"Failed to get parent process handle"}: {ex.Message}";
-            Logging.FSLogError(Logger.General, message);
+            Logging.FSLogError(Logger.General, $"Failed to get parent process handle: {ex.Message}");
         }
 
         return false;

@@ -27,7 +27,7 @@ namespace MessageCenterUI.Services
         }
         public async Task<List<StoredMessage>?> Fetch()
         {
-            string serverAddress = _appConfig.ServerAddress!;
+            string serverAddress = _appConfig.ServerAddress;
             string? lastFetchTimeStr = _messageStorage.GetLastCheckTime()?.ToString("O");
             string? oldIdentityHash = _messageStorage.GetUserIdentityHash();
             string newIdentityHash = _userIdentityProvider.GetAsHash();

@@ -30,7 +30,7 @@ namespace MessageCenterUI.ViewModels
 
         private string _searchText = "";
 
-        public MainViewModel(IAppConfig? appConfig, ITelemetry? telemetry, IMessenger? messenger, IMessageStorage messageStorage) : base(telemetry!, messenger!)
+        public MainViewModel(IAppConfig? appConfig, ITelemetry? telemetry, IMessenger? messenger, IMessageStorage messageStorage) : base(telemetry, messenger)
         {
             ArgumentNullException.ThrowIfNull(appConfig);
             ArgumentNullException.ThrowIfNull(telemetry);

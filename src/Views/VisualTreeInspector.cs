@@ -12,11 +12,11 @@ namespace MessageCenterUI.Views
             {
                 DependencyObject child = VisualTreeHelper.GetChild(obj, i);
 
-                if (child is T)
+                if (child is T match)
                 {
                     if ((child as FrameworkElement)?.Name == name)
                     {
-                        return (T)child;
+                        return match;
                     }
                 }
 

@@ -60,9 +60,9 @@ namespace MessageCenterUI.Views.Behaviors
 
             if (window == null)
             {
-                if (sender is MenuItem)
+                if (sender is MenuItem menuItem)
                 {
-                    if ((sender as MenuItem)?.Parent is ContextMenu contextMenu)
+                    if (menuItem.Parent is ContextMenu contextMenu)
                     {
                         var target = contextMenu.PlacementTarget;
 

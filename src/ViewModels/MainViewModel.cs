@@ -193,6 +193,8 @@ namespace MessageCenterUI.ViewModels
                 return;
             }
 
+            // Delete the list's own item for the message, which a reload may have put in place of the one given.
+            message = _allMessages.FirstOrDefault(m => m.ID == message.ID) ?? message;
             bool updatedSelectedMessage = UpdateSelectedMessage(message);
             FilteredMessages.Remove(message);
             _allMessages.Remove(message);

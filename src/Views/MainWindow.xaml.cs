@@ -100,8 +100,7 @@ public partial class MainWindow : Window
 
     private void Receive(DeleteMessageRequestMessage msg)
     {
-        // Delete the message that the message window shows: the list's own item for it, which a reload may have replaced.
-        ViewModel.DeleteMessage(ViewModel.FilteredMessages.FirstOrDefault(m => m.ID == msg.Message.ID) ?? msg.Message);
+        ViewModel.DeleteMessage(msg.Message);
         msg.Reply(true);  // Confirm that this message was handled. This is the only window querying for this message.
         EnsureSelectedMessageIsFocused();
     }

@@ -99,6 +99,14 @@ public class ViewModelTests : IDisposable
 
         viewModel.RestoreRecentlyDeletedMessageCommand.Execute(null);
         Assert.Equal([4, 3, 1], viewModel.FilteredMessages.Select(m => m.ID));
+
+        // The message window's delete reaches the list's own item, also one that a search hides and a reload replaced.
+        var shownMessage = viewModel.FilteredMessages[2];
+        viewModel.SearchText = "Message 4";
+        await _program.Fetch(app, HttpStatusCode.OK, [], Message(5));
+        viewModel.DeleteMessage(shownMessage);
+        viewModel.ClearSearchCommand.Execute(null);
+        Assert.Equal([5, 4, 3], viewModel.FilteredMessages.Select(m => m.ID));
     }
 
     [Fact]
